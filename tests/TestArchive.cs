@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+// The forms and settings share static state, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Writes archives byte by byte as the format is laid out, and finds controls by name.
+/// </summary>
+static class TestArchive
+{
+    public static readonly DateTime Stamp = new DateTime(2020, 9, 13, 12, 26, 40);
+
+    public static string NewFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "pboview-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    public static string Write(string path, string prefix, params string[] namesAndTexts)
+    {
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(new byte[] { 0, (byte)'s', (byte)'r', (byte)'e', (byte)'V' });
+            w.Write(new byte[16]);
+            if (prefix != "")
+                w.Write(Encoding.ASCII.GetBytes("prefix\0" + prefix + "\0"));
+            w.Write((byte)0);
+            for (int i = 0; i < namesAndTexts.Length; i += 2)
+            {
+                w.Write(Encoding.ASCII.GetBytes(namesAndTexts[i] + "\0"));
+                w.Write(new byte[12]);
+                w.Write((int)(Stamp - new DateTime(1970, 1, 1)).TotalSeconds);
+                w.Write(Encoding.UTF8.GetByteCount(namesAndTexts[i + 1]));
+            }
+            w.Write(new byte[21]);
+            for (int i = 1; i < namesAndTexts.Length; i += 2)
+                w.Write(Encoding.UTF8.GetBytes(namesAndTexts[i]));
+        }
+        return path;
+    }
+
+    public static T Find<T>(Control form, string name) where T : class
+    {
+        object found = form.Controls.Find(name, true).FirstOrDefault();
+        foreach (ToolStrip strip in form.Controls.OfType<ToolStrip>())
+            found = found ?? strip.Items[name];
+        return (T)found;
+    }
+
+    public static string[] Names(Form main)
+    {
+        return Find<ListView>(main, "List").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+    }
+}
