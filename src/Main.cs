@@ -738,7 +738,7 @@ namespace PboView
 								while ((FParentRows = Sys.PboTable.Select(string.Format("[ID] = {0}", FIdPath))).Length > 0)
 									{
 										FIdPath = (int)FParentRows[0]["PARENT"];
-										FPath = FParentRows[0]["NAME"].ToString() + Path.DirectorySeparatorChar + FPath;
+										FPath = FParentRows[0]["NAME"].ToString() + '\\' + FPath;
 									}
 
 								if ((bool)row["FOLDER"])

@@ -266,12 +266,12 @@ namespace PboView
         }
 
         /// <summary>
-        /// The offset is the root directory length. Cutting it off, along with leading backslashes,
-        /// gives the relative name, e.g. root "C:\a" and file "C:\a\b\c.txt" give "b\c.txt".
+        /// The offset is the root directory length. Cutting it off, turning separators into '\' and
+        /// dropping leading ones gives the relative name, e.g. root "C:\a" and file "C:\a\b\c.txt" give "b\c.txt".
         /// </summary>
         public PboEntry(string file, int offset)
         {
-            string FName = file.Substring(offset);
+            string FName = file.Substring(offset).Replace(Path.DirectorySeparatorChar, '\\');
             while (FName[0] == '\\') FName = FName.Remove(0, 1);
             FileName = FName;
             PackMethod = 0;

@@ -84,7 +84,7 @@ namespace PboView
         }
 
         /// <summary>
-        /// Rebuilds both tables from the open archive. Each entry path is split on the directory
+        /// Rebuilds both tables from the open archive. Each entry path is split on '\', the archive's
         /// separator; every folder level becomes one row in ParentTable and the entry itself one
         /// row in PboTable. Folder rows are copied into PboTable at the end, so PboTable holds
         /// files and folders together.
@@ -103,7 +103,7 @@ namespace PboView
 
                     // For "a\b\c.txt" names is {"a","b","c.txt"}: folders "a" (PARENT -1) and "b"
                     // (PARENT = id of "a"), then file "c.txt" with PARENT = id of "b".
-                    string[] names = fn.Split(Path.DirectorySeparatorChar);
+                    string[] names = fn.Split('\\');
 
                     // li[n] holds the folder ID for level n of this path, so the parent of level n
                     // is li[n - 1].

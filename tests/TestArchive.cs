@@ -58,3 +58,34 @@ static class TestArchive
         return Find<ListView>(main, "List").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
     }
 }
+
+static class Dialogs
+{
+    /// <summary>
+    /// Runs an action that opens a modal dialog and presses the dialog's OK button once it shows.
+    /// </summary>
+    public static void Accept(Action open)
+    {
+        using (var timer = new Timer { Interval = 100 })
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                    foreach (Button b in f.Controls.OfType<Button>())
+                        if (f.Modal && b.Text == "OK")
+                        {
+                            timer.Stop();
+                            b.PerformClick();
+                            return;
+                        }
+            };
+            timer.Start();
+            open();
+        }
+    }
+
+    public static void Call(object target, string method, params object[] args)
+    {
+        target.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(target, args);
+    }
+}
