@@ -16,7 +16,7 @@ public class FolderTests : IDisposable
 
     private string Nested(params string[] more)
     {
-        return TestArchive.Write(Path.Combine(dir, "a.pbo"), "x\\p", new[] { "init.sqf", "top", "scripts\\a.sqf", "aa",
+        return TestArchive.Write(Path.Combine(dir, "a.pbo"), "x\\p", new object[] { "init.sqf", "top", "scripts\\a.sqf", "aa",
             "scripts\\sub\\b.txt", "bbb" }.Concat(more).ToArray());
     }
 

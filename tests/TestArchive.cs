@@ -22,7 +22,7 @@ static class TestArchive
         return dir;
     }
 
-    public static string Write(string path, string prefix, params string[] namesAndTexts)
+    public static string Write(string path, string prefix, params object[] namesAndData)
     {
         using (var w = new BinaryWriter(File.Create(path)))
         {
@@ -31,18 +31,23 @@ static class TestArchive
             if (prefix != "")
                 w.Write(Encoding.ASCII.GetBytes("prefix\0" + prefix + "\0"));
             w.Write((byte)0);
-            for (int i = 0; i < namesAndTexts.Length; i += 2)
+            for (int i = 0; i < namesAndData.Length; i += 2)
             {
-                w.Write(Encoding.ASCII.GetBytes(namesAndTexts[i] + "\0"));
+                w.Write(Encoding.ASCII.GetBytes(namesAndData[i] + "\0"));
                 w.Write(new byte[12]);
                 w.Write((int)(Stamp - new DateTime(1970, 1, 1)).TotalSeconds);
-                w.Write(Encoding.UTF8.GetByteCount(namesAndTexts[i + 1]));
+                w.Write(Bytes(namesAndData[i + 1]).Length);
             }
             w.Write(new byte[21]);
-            for (int i = 1; i < namesAndTexts.Length; i += 2)
-                w.Write(Encoding.UTF8.GetBytes(namesAndTexts[i]));
+            for (int i = 1; i < namesAndData.Length; i += 2)
+                w.Write(Bytes(namesAndData[i]));
         }
         return path;
+    }
+
+    private static byte[] Bytes(object data)
+    {
+        return data as byte[] ?? Encoding.UTF8.GetBytes((string)data);
     }
 
     public static T Find<T>(Control form, string name) where T : class
