@@ -95,4 +95,23 @@ public class JobTests : IDisposable
         Assert.Equal(400, read.SET.Rows[0]["Height"]);
         Assert.Equal((int)FormWindowState.Normal, read.SET.Rows[0]["State"]);
     }
+
+    [Fact]
+    public void TextureColourAndSizeAreKeptByTheViewer()
+    {
+        Settings settings = new Settings();
+        settings.SET.Rows[0]["R"] = 0.25f;
+        settings.SET.Rows[0]["G"] = 0.5f;
+        settings.SET.Rows[0]["B"] = 1f;
+        settings.SaveSettings();
+
+        var main = new Main(new string[0]);
+        main.Show();
+        // The viewer's colour, pushed on load, replaces what the row holds on close.
+        Sys.FSettings.SET.Rows[0]["R"] = 0f;
+        main.Close();
+        Settings read = new Settings();
+        Assert.Equal(new object[] { 0.25f, 0.5f, 1f }, new[] { read.SET.Rows[0]["R"], read.SET.Rows[0]["G"], read.SET.Rows[0]["B"] });
+        Assert.Equal(new object[] { 0, 0, 512, 512 }, new[] { read.SET.Rows[0]["L"], read.SET.Rows[0]["T"], read.SET.Rows[0]["W"], read.SET.Rows[0]["H"] });
+    }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Text;
 using System.Windows.Forms;
 using PboView;
@@ -70,5 +72,29 @@ public class NativeTests : IDisposable
             // A config cut short is not decoded; its raw text ends at its first zero byte.
             Assert.Equal("", TestArchive.Find<TextBox>(view, "EditView").Text);
         }
+    }
+
+    [DllImport("libc")]
+    private static extern int dup(int fd);
+
+    [DllImport("libc")]
+    private static extern int dup2(int from, int to);
+
+    [Fact]
+    public void ViewTextureHandsTheEntryToTheViewer()
+    {
+        ViewPbo.FPbo = new PBO(TestArchive.Write(Path.Combine(dir, "a.pbo"), "", "a.txt", "x", "data\\tex.paa", "texture"));
+        string output = Path.Combine(dir, "stdout.txt");
+        int saved = dup(1);
+        using (var file = new FileStream(output, FileMode.Create))
+        {
+            // The viewer writes to the process's standard output, which is sent to a file meanwhile.
+            dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
+            new ViewTexture(1);
+            for (int i = 0; i < 50 && file.Length == 0; i++)
+                Thread.Sleep(100);
+            dup2(saved, 1);
+        }
+        Assert.Equal("texture stand-in: data\\tex.paa, 7 bytes\n", File.ReadAllText(output));
     }
 }
