@@ -5,15 +5,8 @@ using System.Windows.Forms;
 using PboView;
 using Xunit;
 
-public class FolderTests : IDisposable
+public class FolderTests : InFolder
 {
-    private readonly string dir = TestArchive.NewFolder();
-
-    public void Dispose()
-    {
-        Directory.Delete(dir, true);
-    }
-
     private string Nested(params string[] more)
     {
         return TestArchive.Write(Path.Combine(dir, "a.pbo"), "x\\p", new object[] { "init.sqf", "top", "scripts\\a.sqf", "aa",

@@ -5,22 +5,8 @@ using System.Windows.Forms;
 using PboView;
 using Xunit;
 
-public class JobTests : IDisposable
+public class JobTests : InFolder
 {
-    private readonly string dir = TestArchive.NewFolder();
-    private readonly string settingsFile = Path.Combine(Application.StartupPath, "PboView.xml");
-
-    public JobTests()
-    {
-        File.Delete(settingsFile);
-    }
-
-    public void Dispose()
-    {
-        File.Delete(settingsFile);
-        Directory.Delete(dir, true);
-    }
-
     [Fact]
     public void StartWithArchiveOpensIt()
     {

@@ -8,15 +8,8 @@ using System.Windows.Forms;
 using PboView;
 using Xunit;
 
-public class NativeTests : IDisposable
+public class NativeTests : InFolder
 {
-    private readonly string dir = TestArchive.NewFolder();
-
-    public void Dispose()
-    {
-        Directory.Delete(dir, true);
-    }
-
     /// <summary>
     /// A binarized config: classes Base and CfgThing : Base, the latter holding a nested class, a
     /// string, a float, an int and an array with a nested array.

@@ -15,13 +15,6 @@ static class TestArchive
 {
     public static readonly DateTime Stamp = new DateTime(2020, 9, 13, 12, 26, 40);
 
-    public static string NewFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "pboview-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     public static string Write(string path, string prefix, params object[] namesAndData)
     {
         using (var w = new BinaryWriter(File.Create(path)))
@@ -64,6 +57,27 @@ static class TestArchive
     }
 }
 
+/// <summary>
+/// Gives each test a folder of its own and no settings file, and removes both afterwards.
+/// </summary>
+public abstract class InFolder : IDisposable
+{
+    protected readonly string dir = Path.Combine(Path.GetTempPath(), "pboview-" + Guid.NewGuid().ToString("N"));
+    private readonly string settingsFile = Path.Combine(Application.StartupPath, "PboView.xml");
+
+    protected InFolder()
+    {
+        Directory.CreateDirectory(dir);
+        File.Delete(settingsFile);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(settingsFile);
+        Directory.Delete(dir, true);
+    }
+}
+
 static class Dialogs
 {
     /// <summary>
@@ -89,6 +103,9 @@ static class Dialogs
         }
     }
 
+    /// <summary>
+    /// Calls one of a form's private event handlers, as a key press or a click would.
+    /// </summary>
     public static void Call(object target, string method, params object[] args)
     {
         target.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(target, args);
