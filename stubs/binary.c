@@ -154,8 +154,8 @@ static void body(Decoder *d, size_t pos, int level)
             const char *name = asciiz(d, &pos);
             size_t at = u32(d, &pos);
             size_t inherited = at;
-            const char *base = at < d->size ? asciiz(d, &inherited) : "";
-            if (at >= d->size || level >= 64)
+            const char *base = asciiz(d, &inherited);
+            if (level >= 64)
                 d->bad = 1;
             put(d, *base ? "class %s : %s\n" : "class %s\n", name, base);
             indent(d, level);
@@ -192,12 +192,10 @@ static void body(Decoder *d, size_t pos, int level)
 char *DecodeBin(const unsigned char *Data, int binSz, int *OutSize)
 {
     Decoder d = { Data, binSz > 0 ? (size_t)binSz : 0, 0, NULL, 0, 0 };
-    size_t pos = 4;
+    size_t pos = 12; /* the enum list's offset */
     *OutSize = 0;
     if (d.size < 16 || memcmp(Data, "\0raP", 4) != 0)
         return NULL;
-    u32(&d, &pos);
-    u32(&d, &pos);
     if (u32(&d, &pos) > d.size)
         return NULL;
     put(&d, "");
