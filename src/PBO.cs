@@ -151,7 +151,7 @@ namespace PboView
                 temp2 = Encoding.ASCII.GetString(temp);
                 // The 100 bytes after the magic are searched as text. With "PREFIX" found, the
                 // value starts 7 characters later and ends at the next zero byte. The position
-                // then moves past that zero and one more byte.
+                // then moves past that zero.
                 str = temp2.ToUpper().IndexOf("PREFIX");
                 if (str < 0)
                 {
@@ -160,8 +160,9 @@ namespace PboView
                     str = temp2.ToUpper().IndexOf("PRODUCT");
                     if (str < 0)
                     {
-                        // Without either keyword, reading resumes 17 bytes past the magic.
-                        pos += 17;
+                        // Without either keyword, reading resumes at the key/value list 16 bytes
+                        // past the magic.
+                        pos += 16;
                         FPrefix = "";
                     }
                     else
@@ -171,7 +172,7 @@ namespace PboView
                         str = temp2.IndexOf((char)0);
                         temp2 = temp2.Substring(0, (int)str);
                         FPrefix = "";
-                        pos += str + 2;
+                        pos += str + 1;
                     }
                 }
                 else
@@ -179,11 +180,24 @@ namespace PboView
                     pos += str + 7;
                     temp2 = temp2.Substring((int)(str + 7));
                     str = temp2.IndexOf((char)0);
+                    // A value that runs past the window is read on from the stream up to its zero.
+                    if (str < 0)
+                    {
+                        stream.Seek(pos + temp2.Length, SeekOrigin.Begin);
+                        for (int c; (c = stream.ReadByte()) > 0; ) temp2 += (char)c;
+                        str = temp2.Length;
+                    }
                     temp2 = temp2.Substring(0, (int)str);
                     FPrefix = temp2;
-                    pos += str + 2;
+                    pos += str + 1;
                 }
                 stream.Seek(pos, SeekOrigin.Begin);
+                // Any further key/value pairs are skipped, up to the empty key that ends the list.
+                while (stream.ReadByte() > 0)
+                {
+                    while (stream.ReadByte() > 0) ;
+                    while (stream.ReadByte() > 0) ;
+                }
 
                 // там часто, оказывается, могут быть лишние нулевые символы. Пропускаем их
                 while (stream.ReadByte() == 0) ;

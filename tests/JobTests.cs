@@ -39,6 +39,11 @@ public class JobTests : InFolder
         Assert.Equal(pbo.DataBegin + 5, pbo.Collection[1].Offset);
         Assert.Equal(new FileInfo(path).Length - 8, pbo.Collection[0].Offset);
 
+        // Key/value pairs after the prefix are skipped up to the empty key that ends them.
+        pbo = new PBO(TestArchive.Write(Path.Combine(dir, "b.pbo"), "my\\mod\0product\0game", "one.txt", "12345"));
+        Assert.Equal("my\\mod", pbo.Prefix);
+        Assert.Equal("one.txt", Assert.Single(pbo.Collection).FileName);
+
         string other = Path.Combine(dir, "other.pbo");
         File.WriteAllBytes(other, Encoding.ASCII.GetBytes("not an archive\0 but some text of fifty bytes or more"));
         Exception e = Assert.ThrowsAny<Exception>(() => new PBO(other));
