@@ -15,7 +15,7 @@ namespace PboView
     public class View : Form
     {
         [DllImport("binary.dll", SetLastError = true)]
-        public static extern string DecodeBin([MarshalAs(UnmanagedType.LPArray)] Byte[] Data,
+        public static extern IntPtr DecodeBin([MarshalAs(UnmanagedType.LPArray)] Byte[] Data,
                                               int binSz, out int OutSize);
         [DllImport("binary.dll", SetLastError = true)]
         public static extern void SafeReleaseMemory();
@@ -75,7 +75,9 @@ namespace PboView
                             try
                             {
                                 int s;
-                                FBin = DecodeBin(FBuf, FBuf.Length, out s);
+                                // The text stays the library's until SafeReleaseMemory, so it is copied
+                                // here and not freed by the marshaller.
+                                FBin = Marshal.PtrToStringAnsi(DecodeBin(FBuf, FBuf.Length, out s));
                                 // An output size of zero means decoding failed, so the entry falls
                                 // back to raw text.
                                 if (s == 0)

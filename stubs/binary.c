@@ -187,8 +187,11 @@ static void body(Decoder *d, size_t pos, int level)
     }
 }
 
-/* Returns the text from malloc (the caller frees it), or NULL with OutSize 0 when the buffer
-   is not a binarized config. */
+/* The last text returned, kept until SafeReleaseMemory frees it. */
+static char *output;
+
+/* Returns the text, which stays the library's until SafeReleaseMemory, or NULL with OutSize 0
+   when the buffer is not a binarized config. */
 char *DecodeBin(const unsigned char *Data, int binSz, int *OutSize)
 {
     Decoder d = { Data, binSz > 0 ? (size_t)binSz : 0, 0, NULL, 0, 0 };
@@ -206,11 +209,13 @@ char *DecodeBin(const unsigned char *Data, int binSz, int *OutSize)
         return NULL;
     }
     *OutSize = (int)d.length;
-    return d.text;
+    free(output);
+    return output = d.text;
 }
 
-/* The text is handed over with each call and nothing else is kept, so there is nothing left to
-   release. */
+/* Frees the text that DecodeBin returned last. */
 void SafeReleaseMemory(void)
 {
+    free(output);
+    output = NULL;
 }
