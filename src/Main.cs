@@ -342,7 +342,14 @@ namespace PboView
 											}
 										this.EnableControls(false);
 										FProcessing = true;
-										this.Extract(ViewPbo.FPbo, folderBrowserDialog.SelectedPath);
+										try
+											{
+												this.Extract(ViewPbo.FPbo, folderBrowserDialog.SelectedPath);
+											}
+										catch (Exception ex)
+											{
+												MessageBox.Show(ex.Message, "Error");
+											}
 										FProcessing = false;
 										this.EnableControls(true);
 									}
@@ -405,8 +412,15 @@ namespace PboView
 									}
 								this.EnableControls(false);
 								FProcessing = true;
-								PBO fPbo = new PBO(folderBrowserDialog.SelectedPath, ".pbo");
-								this.Pack(fPbo);
+								try
+									{
+										PBO fPbo = new PBO(folderBrowserDialog.SelectedPath, ".pbo");
+										this.Pack(fPbo);
+									}
+								catch (Exception ex)
+									{
+										MessageBox.Show(ex.Message, "Error");
+									}
 								FProcessing = false;
 								this.EnableControls(true);
 							}
@@ -437,8 +451,15 @@ namespace PboView
 									}
 								EnableControls(false);
 								FProcessing = true;
-								PBO fPbo = new PBO(openFileDialog.FileName);
-								Extract(fPbo, "");
+								try
+									{
+										PBO fPbo = new PBO(openFileDialog.FileName);
+										Extract(fPbo, "");
+									}
+								catch (Exception ex)
+									{
+										MessageBox.Show(ex.Message, "Error");
+									}
 								FProcessing = false;
 								EnableControls(true);
 							}
@@ -551,6 +572,7 @@ namespace PboView
 					
 				Progress.Value = 0;
 				
+				bool backedUp = false;
 				// Any existing archive is renamed to ".bak" before being overwritten, replacing an
 				// older backup. Both steps ignore failures, so when the move fails,
 				// FileMode.Create below overwrites the original with no backup.
@@ -569,66 +591,81 @@ namespace PboView
 						try
 							{
 								File.Move(pbo.FileName, pbo.FileName + ".bak");
+								backedUp = true;
 							}
 						catch
 							{
 							}							
 					}
 				
-				using (FileStream OutputStream = new FileStream(pbo.FileName, FileMode.Create, FileAccess.Write))
+				// When writing fails, the archive moved to the backup above takes the place of the
+				// partial one again.
+				try
 					{
-						OutputStream.Write(PBO.header, 0, PBO.header.Length);
-						byte[] data = new byte[16];
-						//обнуление внутренних даных
-						data.Initialize();
-						OutputStream.Write(data, 0, data.Length);
-						if (pbo.Prefix != "")
-							{
-								data = Encoding.ASCII.GetBytes("prefix\0");
-								OutputStream.Write(data, 0, data.Length);
-								data = Encoding.Default.GetBytes(pbo.Prefix + "\0");
-								OutputStream.Write(data, 0, data.Length);
-							}
-						OutputStream.WriteByte(0);
+					using (FileStream OutputStream = new FileStream(pbo.FileName, FileMode.Create, FileAccess.Write))
+						{
+							OutputStream.Write(PBO.header, 0, PBO.header.Length);
+							byte[] data = new byte[16];
+							//обнуление внутренних даных
+							data.Initialize();
+							OutputStream.Write(data, 0, data.Length);
+							if (pbo.Prefix != "")
+								{
+									data = Encoding.ASCII.GetBytes("prefix\0");
+									OutputStream.Write(data, 0, data.Length);
+									data = Encoding.Default.GetBytes(pbo.Prefix + "\0");
+									OutputStream.Write(data, 0, data.Length);
+								}
+							OutputStream.WriteByte(0);
 						
-						BinaryWriter outputBW = new BinaryWriter((Stream)OutputStream);
-						foreach (PboEntry fPboEntry in pbo.Collection)
-							{
-								data = Encoding.Default.GetBytes(fPboEntry.FileName + "\0");
-								outputBW.Write(data, 0, data.Length);
-								outputBW.Write(fPboEntry.PackMethod);
-								outputBW.Write(fPboEntry.OriginalSize);
-								outputBW.Write(fPboEntry.ReservedForInternalUse);
-								// The timestamp is stored as whole seconds since 1970-01-01,
-								// truncated to int. Only Size is written as a 32-bit length, so
-								// entries are assumed to be under 2 GB.
-								var diff = fPboEntry.DataTimeStamp - new DateTime(1970, 1, 1, 0, 0, 0);
-								outputBW.Write((int)diff.TotalSeconds);
-								outputBW.Write((int)fPboEntry.Size);
-							}
-						// This zero block ends the header list. Its length must match what the
-						// reader expects before data begins.
-						data = new byte[21];
-						outputBW.Write(data, 0, data.Length);
+							BinaryWriter outputBW = new BinaryWriter((Stream)OutputStream);
+							foreach (PboEntry fPboEntry in pbo.Collection)
+								{
+									data = Encoding.Default.GetBytes(fPboEntry.FileName + "\0");
+									outputBW.Write(data, 0, data.Length);
+									outputBW.Write(fPboEntry.PackMethod);
+									outputBW.Write(fPboEntry.OriginalSize);
+									outputBW.Write(fPboEntry.ReservedForInternalUse);
+									// The timestamp is stored as whole seconds since 1970-01-01,
+									// truncated to int. Only Size is written as a 32-bit length, so
+									// entries are assumed to be under 2 GB.
+									var diff = fPboEntry.DataTimeStamp - new DateTime(1970, 1, 1, 0, 0, 0);
+									outputBW.Write((int)diff.TotalSeconds);
+									outputBW.Write((int)fPboEntry.Size);
+								}
+							// This zero block ends the header list. Its length must match what the
+							// reader expects before data begins.
+							data = new byte[21];
+							outputBW.Write(data, 0, data.Length);
 						
-						long DoneSize = 0;
-						// Data must follow in exactly the same order as the headers written above.
-						// The reader locates each entry only by summing sizes.
-						foreach (PboEntry fPboEntry in pbo.Collection)
+							long DoneSize = 0;
+							// Data must follow in exactly the same order as the headers written above.
+							// The reader locates each entry only by summing sizes.
+							foreach (PboEntry fPboEntry in pbo.Collection)
+								{
+									using (FileStream fileBuf = new FileStream(Path.Combine(pbo.DirectoryName, fPboEntry.FileName), FileMode.Open, FileAccess.Read))
+										{
+											data = new byte[fPboEntry.Size];
+											fileBuf.Read(data, 0, data.Length);
+											OutputStream.Write(data, 0, data.Length);
+										}
+									DoneSize += fPboEntry.Size;
+									if (totalSize > 0)
+										{
+											Progress.Value = (int)(100 * DoneSize / totalSize);
+											Application.DoEvents();
+										}
+								}
+						}
+					}
+				catch
+					{
+						if (backedUp)
 							{
-								using (FileStream fileBuf = new FileStream(Path.Combine(pbo.DirectoryName, fPboEntry.FileName), FileMode.Open, FileAccess.Read))
-									{
-										data = new byte[fPboEntry.Size];
-										fileBuf.Read(data, 0, data.Length);
-										OutputStream.Write(data, 0, data.Length);
-									}
-								DoneSize += fPboEntry.Size;
-								if (totalSize > 0)
-									{
-										Progress.Value = (int)(100 * DoneSize / totalSize);
-										Application.DoEvents();
-									}
+								File.Delete(pbo.FileName);
+								File.Move(pbo.FileName + ".bak", pbo.FileName);
 							}
+						throw;
 					}
 				Progress.Value = 100;
 			}

@@ -1,12 +1,28 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using PboView;
 using Xunit;
 
 public class FolderTests : InFolder
 {
+    [DllImport("libc")]
+    private static extern int symlink(string target, string path);
+
+    /// <summary>
+    /// Presses a toolbar button whose job fails, accepting its dialogs and the error message, and
+    /// checks that the buttons are enabled again afterwards.
+    /// </summary>
+    private static void FailsAndRecovers(Main main, string button, string fileName = null)
+    {
+        main.Show();
+        Dialogs.Accept(() => Dialogs.Call(main, button + "Click", null, EventArgs.Empty), fileName);
+        Assert.True(TestArchive.Find<ToolStripItem>(main, "BtnPack").Enabled);
+        Assert.True(TestArchive.Find<ToolStripItem>(main, "BtnUnpack").Enabled);
+    }
+
     private string Nested(params string[] more)
     {
         return TestArchive.Write(Path.Combine(dir, "a.pbo"), "x\\p", new object[] { "init.sqf", "top", "scripts\\a.sqf", "aa",
@@ -66,6 +82,14 @@ public class FolderTests : InFolder
         Assert.Equal(TestArchive.Stamp, File.GetLastWriteTime(Path.Combine(root, "scripts", "a.sqf")));
         Assert.False(Directory.Exists(Path.Combine(root, "old")));
         Assert.False(File.Exists(Path.Combine(target, "x.txt")));
+
+        // An archive gone since it was opened cannot be read.
+        using (var main = new Main(new[] { Nested() }))
+        {
+            File.Delete(Path.Combine(dir, "a.pbo"));
+            Sys.FSettings.SET.Rows[0]["ExtractA"] = target;
+            FailsAndRecovers(main, "BtnExtractAll");
+        }
     }
 
     [Fact]
@@ -74,6 +98,11 @@ public class FolderTests : InFolder
         using (var main = new Main(new string[0]))
             main.Extract(new PBO(Nested()), "");
         Assert.Equal("aa", File.ReadAllText(Path.Combine(dir, "a", "scripts", "a.sqf")));
+
+        string damaged = Path.Combine(dir, "damaged.pbo");
+        File.WriteAllText(damaged, "not an archive, only some text of fifty bytes or more");
+        using (var main = new Main(new string[0]))
+            FailsAndRecovers(main, "BtnUnpack", damaged);
     }
 
     [Fact]
@@ -95,5 +124,14 @@ public class FolderTests : InFolder
         PboEntry entry = pbo.Collection.Single(e => e.FileName == "scripts\\a.sqf");
         Assert.Equal("aa", System.Text.Encoding.ASCII.GetString(data, (int)entry.Offset, (int)entry.Size));
         Assert.Equal("old", File.ReadAllText(folder + ".pbo.bak"));
+
+        // A file that cannot be read stops the pack, and the archive it replaced is back.
+        symlink(Path.Combine(dir, "missing"), Path.Combine(folder, "scripts", "b.sqf"));
+        using (var main = new Main(new string[0]))
+        {
+            Sys.FSettings.SET.Rows[0]["Pack"] = folder;
+            FailsAndRecovers(main, "BtnPack");
+        }
+        Assert.Equal(data, File.ReadAllBytes(folder + ".pbo"));
     }
 }

@@ -81,9 +81,10 @@ public abstract class InFolder : IDisposable
 static class Dialogs
 {
     /// <summary>
-    /// Runs an action that opens a modal dialog and presses the dialog's OK button once it shows.
+    /// Runs an action that opens modal dialogs and presses each one's OK or Open button once it
+    /// shows, after typing the file name, if one is given, into a file dialog.
     /// </summary>
-    public static void Accept(Action open)
+    public static void Accept(Action open, string fileName = null)
     {
         using (var timer = new Timer { Interval = 100 })
         {
@@ -91,9 +92,10 @@ static class Dialogs
             {
                 foreach (Form f in Application.OpenForms)
                     foreach (Button b in f.Controls.OfType<Button>())
-                        if (f.Modal && b.Text == "OK")
+                        if (f.Modal && (b.Text == "OK" || b.Text == "Open"))
                         {
-                            timer.Stop();
+                            foreach (ComboBox box in f.Controls.OfType<ComboBox>().Where(c => c.Focused))
+                                box.Text = fileName;
                             b.PerformClick();
                             return;
                         }
