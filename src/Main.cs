@@ -523,7 +523,10 @@ namespace PboView
 								// bytes are still consumed below, but nothing is written.
 								string entryPath = ResolveInside(path, fPboEntry.FileName);
 								byte[] inBuffer = new byte[fPboEntry.Size];
-								inputStream.Read(inBuffer, 0, inBuffer.Length);
+								if (inputStream.Read(inBuffer, 0, inBuffer.Length) < inBuffer.Length)
+									{
+										throw new EndOfStreamException();
+									}
 								if (entryPath != null)
 									{
 										destinationDirectory = Path.GetDirectoryName(entryPath);
@@ -733,11 +736,11 @@ namespace PboView
 					{
 						DoOpen();
 					}
-				if (e.KeyCode == Keys.P && e.Control)
+				if (e.KeyCode == Keys.P && e.Control && !FProcessing)
 					{
 						DoPack();
 					}
-				if (e.KeyCode == Keys.U && e.Control)
+				if (e.KeyCode == Keys.U && e.Control && !FProcessing)
 					{
 						DoUnpack();
 					}
@@ -745,7 +748,7 @@ namespace PboView
 					{
 						DoExtract();
 					}
-				if (e.KeyCode == Keys.A && e.Control)
+				if (e.KeyCode == Keys.A && e.Control && !FProcessing)
 					{
 						DoExtractAll();
 					}
@@ -856,7 +859,10 @@ namespace PboView
 										// seeks to each entry's own Offset.
 										fInputStream.Seek(row.Offset, SeekOrigin.Begin);
 										byte[] fBuf = new byte[row.Size];
-										fInputStream.Read(fBuf, 0, fBuf.Length);
+										if (fInputStream.Read(fBuf, 0, fBuf.Length) < fBuf.Length)
+											{
+												throw new EndOfStreamException();
+											}
 										using (FileStream fOutputStream = new FileStream(FileName, FileMode.Create, FileAccess.Write))
 											{
 												fOutputStream.Write(fBuf, 0, fBuf.Length);

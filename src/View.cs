@@ -63,7 +63,8 @@ namespace PboView
                         fs.Seek(pe.Offset, SeekOrigin.Begin);
 
                         FBuf = new byte[pe.Size];
-                        fs.Read(FBuf, 0, FBuf.Length);
+                        if (fs.Read(FBuf, 0, FBuf.Length) < FBuf.Length)
+                            throw new EndOfStreamException();
                     }
 
                     if (FBuf != null)

@@ -57,10 +57,11 @@ namespace PboView
                     {
                         fs.Seek(pe.Offset, SeekOrigin.Begin);
 
-                        // Reads Size bytes starting at Offset; one Read call, so a short read
-                        // leaves the tail zeroed.
+                        // Reads Size bytes starting at Offset; an entry that ends past the end of
+                        // the file is an error.
                         FBuf = new byte[pe.Size];
-                        fs.Read(FBuf, 0, FBuf.Length);
+                        if (fs.Read(FBuf, 0, FBuf.Length) < FBuf.Length)
+                            throw new EndOfStreamException();
                     }
 
                     FThread = new Thread(TMethod);
@@ -75,7 +76,7 @@ namespace PboView
 
         
         /// <summary>
-        /// Runs the native viewer on its own thread; errors from the native call are dropped.
+        /// Runs the native viewer on its own thread; errors from the native call are shown.
         /// </summary>
         private void TMethod()
         {
@@ -86,8 +87,9 @@ namespace PboView
                     LoadTexture(FBuf, FBuf.Length, FCaption);
                 }
             }
-            catch 
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Error");
             }
             finally
             {
