@@ -294,9 +294,9 @@ namespace PboView
 			this.KeyPreview = true;
 			this.Name = "Main";
 			this.Text = "Arma Pbo View";
-			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.View_FormClosed);
-			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.View_KeyDown);
-			this.Load += new System.EventHandler(this.View_Load);
+			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Main_FormClosed);
+			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Main_KeyDown);
+			this.Load += new System.EventHandler(this.Main_Load);
 			this.ToolBar.ResumeLayout(false);
 			this.ToolBar.PerformLayout();
 			this.Status.ResumeLayout(false);

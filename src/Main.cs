@@ -673,7 +673,7 @@ namespace PboView
 				Progress.Value = 100;
 			}
 
-		private void View_Load(object sender, EventArgs e)
+		private void Main_Load(object sender, EventArgs e)
 			{
 				try
 					{
@@ -702,7 +702,7 @@ namespace PboView
 				Sys.SetSize();
 			}
 
-		private void View_FormClosed(object sender, FormClosedEventArgs e)
+		private void Main_FormClosed(object sender, FormClosedEventArgs e)
 			{
 				try
 					{
@@ -730,7 +730,7 @@ namespace PboView
 					}
 			}
 		
-		void View_KeyDown(object sender, KeyEventArgs e)
+		void Main_KeyDown(object sender, KeyEventArgs e)
 			{
 				if (e.KeyCode == Keys.O && e.Control)
 					{
