@@ -90,13 +90,13 @@ namespace PboView
         private void CreateCollection(string DirectoryName, ArrayList FEntries)
         {
             string[] FileList = Directory.GetFiles(DirectoryName);
-            foreach (string something in FileList)
+            foreach (string file in FileList)
             {
                 // A "$PREFIX$" file in the root, matched case-insensitively, supplies the prefix
                 // and is not listed as an entry. Only the root level is checked; subfolders are
                 // added whole.
-                if (Path.GetFileName(something).ToUpper() == "$PREFIX$")
-                    using (FileStream stream = new FileStream(something, FileMode.Open, FileAccess.Read))
+                if (Path.GetFileName(file).ToUpper() == "$PREFIX$")
+                    using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read))
                     {
                         byte[] FPrefixBytes = new byte[stream.Length];
                         stream.Read(FPrefixBytes, 0, FPrefixBytes.Length);
@@ -104,7 +104,7 @@ namespace PboView
                     }
                 else
                 {
-                    FEntries.Add(something);
+                    FEntries.Add(file);
                 }
             }
 
@@ -122,9 +122,9 @@ namespace PboView
             FEntries.AddRange(FilesList);
 
             string[] SubdirectoryList = Directory.GetDirectories(directory);
-            foreach (string directory1 in SubdirectoryList)
+            foreach (string subdirectory in SubdirectoryList)
             {
-                GetFilesRecur(directory1, FEntries);
+                GetFilesRecur(subdirectory, FEntries);
             }
         }
 
@@ -135,30 +135,29 @@ namespace PboView
             if (stream.Length < 50) // слишком короткий файл вообще на пбо не похож, но тогда его и открывать не надо будет!
                 return;
 
-            byte[] MagicInt = new byte[5];
-            stream.Read(MagicInt, 0, MagicInt.Length);
+            byte[] magic = new byte[header.Length];
+            stream.Read(magic, 0, magic.Length);
             // Without the magic header, the table is parsed from offset zero.
-            if (Encoding.ASCII.GetString(MagicInt) != Encoding.ASCII.GetString(header))  // если файл не из ArmA
+            if (Encoding.ASCII.GetString(magic) != Encoding.ASCII.GetString(header))  // если файл не из ArmA
                                                                                          // переставляем курсор в начало
                 stream.Seek(0, SeekOrigin.Begin);
             else
             { // если всё-таки из ArmA - ищем префикс и стартовую позицию таблицы
-                byte[] temp = new byte[100];
-                long pos = 0, str;
-                string temp2;
-                pos = stream.Position;
-                stream.Read(temp, 0, temp.Length);
-                temp2 = Encoding.ASCII.GetString(temp);
+                byte[] window = new byte[100];
+                long pos = stream.Position;
+                int index;
+                stream.Read(window, 0, window.Length);
+                string text = Encoding.ASCII.GetString(window);
                 // The 100 bytes after the magic are searched as text. With "PREFIX" found, the
                 // value starts 7 characters later and ends at the next zero byte. The position
                 // then moves past that zero.
-                str = temp2.ToUpper().IndexOf("PREFIX");
-                if (str < 0)
+                index = text.ToUpper().IndexOf("PREFIX");
+                if (index < 0)
                 {
                     // With "PRODUCT", the value is skipped over the same way, but the prefix stays
                     // empty.
-                    str = temp2.ToUpper().IndexOf("PRODUCT");
-                    if (str < 0)
+                    index = text.ToUpper().IndexOf("PRODUCT");
+                    if (index < 0)
                     {
                         // Without either keyword, reading resumes at the key/value list 16 bytes
                         // past the magic.
@@ -167,29 +166,28 @@ namespace PboView
                     }
                     else
                     {
-                        pos += str + 8;
-                        temp2 = temp2.Substring((int)(str + 8));
-                        str = temp2.IndexOf((char)0);
-                        temp2 = temp2.Substring(0, (int)str);
+                        pos += index + 8;
+                        text = text.Substring(index + 8);
+                        index = text.IndexOf((char)0);
+                        text = text.Substring(0, index);
                         FPrefix = "";
-                        pos += str + 1;
+                        pos += index + 1;
                     }
                 }
                 else
                 {
-                    pos += str + 7;
-                    temp2 = temp2.Substring((int)(str + 7));
-                    str = temp2.IndexOf((char)0);
+                    pos += index + 7;
+                    text = text.Substring(index + 7);
+                    index = text.IndexOf((char)0);
                     // A value that runs past the window is read on from the stream up to its zero.
-                    if (str < 0)
+                    if (index < 0)
                     {
-                        stream.Seek(pos + temp2.Length, SeekOrigin.Begin);
-                        for (int c; (c = stream.ReadByte()) > 0; ) temp2 += (char)c;
-                        str = temp2.Length;
+                        stream.Seek(pos + text.Length, SeekOrigin.Begin);
+                        for (int c; (c = stream.ReadByte()) > 0; ) text += (char)c;
+                        index = text.Length;
                     }
-                    temp2 = temp2.Substring(0, (int)str);
-                    FPrefix = temp2;
-                    pos += str + 1;
+                    FPrefix = text.Substring(0, index);
+                    pos += index + 1;
                 }
                 stream.Seek(pos, SeekOrigin.Begin);
                 // Any further key/value pairs are skipped, up to the empty key that ends the list.
@@ -252,14 +250,11 @@ namespace PboView
             // its zero terminator, because the read above went further. Names are assumed to be
             // single-byte in Encoding.Default, so the character count equals the byte count.
             long pos = stream.Position;
-            byte[] temp = new byte[1024];
-            stream.Read(temp, 0, temp.Length);
-            string temp2 = Encoding.Default.GetString(temp);
-            int str;
-            str = temp2.IndexOf((char)0);
-            temp2 = temp2.Substring(0, str);
-            FileName = temp2;
-            pos += temp2.Length + 1;
+            byte[] buffer = new byte[1024];
+            stream.Read(buffer, 0, buffer.Length);
+            string text = Encoding.Default.GetString(buffer);
+            FileName = text.Substring(0, text.IndexOf((char)0));
+            pos += FileName.Length + 1;
             stream.Seek(pos, SeekOrigin.Begin);
             // The reader is not disposed, because disposing it would close the shared stream.
             BinaryReader reader = new BinaryReader(stream);
@@ -267,10 +262,7 @@ namespace PboView
             OriginalSize = reader.ReadInt32();
             ReservedForInternalUse = reader.ReadInt32();
             // The timestamp is a signed 32-bit count of seconds since 1970-01-01.
-            DateTime FDataTimeStamp = DateTime.Parse("1970-01-01 00:00:00");
-            int timestamp = reader.ReadInt32();
-            FDataTimeStamp = FDataTimeStamp.AddSeconds(timestamp);
-            DataTimeStamp = FDataTimeStamp;
+            DataTimeStamp = DateTime.Parse("1970-01-01 00:00:00").AddSeconds(reader.ReadInt32());
             Size = reader.ReadInt32();
 
             // Only uncompressed entries, with the three fields all zero, are accepted. Any other
