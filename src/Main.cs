@@ -515,7 +515,7 @@ namespace PboView
 						// this loop reads sequentially with no seek. Every entry must be read,
 						// even one that is skipped, or every later entry would be read from the
 						// wrong offset.
-						inputStream.Seek((long)pbo.DataBegin, SeekOrigin.Begin);
+						inputStream.Seek(pbo.DataBegin, SeekOrigin.Begin);
 						long DoneSize = 0;
 						foreach (PboEntry fPboEntry in pbo.Collection)
 							{
@@ -621,7 +621,7 @@ namespace PboView
 								}
 							OutputStream.WriteByte(0);
 						
-							BinaryWriter outputBW = new BinaryWriter((Stream)OutputStream);
+							BinaryWriter outputBW = new BinaryWriter(OutputStream);
 							foreach (PboEntry fPboEntry in pbo.Collection)
 								{
 									data = Encoding.Default.GetBytes(fPboEntry.FileName + "\0");

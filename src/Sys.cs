@@ -98,7 +98,7 @@ namespace PboView
             {
                 for (int t = 0; t < ViewPbo.FPbo.Collection.Count; t++)
                 {
-                    PboEntry pe = (PboEntry)ViewPbo.FPbo.Collection[t];
+                    PboEntry pe = ViewPbo.FPbo.Collection[t];
                     string fn = pe.FileName;
 
                     // For "a\b\c.txt" names is {"a","b","c.txt"}: folders "a" (PARENT -1) and "b"

@@ -55,7 +55,7 @@ namespace PboView
             {
                 try
                 {
-                    PboEntry pe = (PboEntry)ViewPbo.FPbo.Collection[index];
+                    PboEntry pe = ViewPbo.FPbo.Collection[index];
                     Text = pe.FileName;
 
                     using (FileStream fs = new FileStream(ViewPbo.FPbo.FileName, FileMode.Open, FileAccess.Read))

@@ -47,7 +47,7 @@ namespace PboView
             {
                 try
                 {
-                    PboEntry pe = (PboEntry)ViewPbo.FPbo.Collection[index];
+                    PboEntry pe = ViewPbo.FPbo.Collection[index];
 
                     FCaption = pe.FileName;
 
