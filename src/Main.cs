@@ -926,8 +926,7 @@ namespace PboView
 								// Colour channels are stored as floats from 0 to 1 and scaled to
 								// 0–255, e.g. 0.5 gives 127. If reading fails, the settings are
 								// first filled by GetTextColor and then read again.
-								Color aColor = Color.FromArgb((int)(255f * (float)Sys.FSettings.SET.Rows[0]["R"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["G"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["B"]));
-								ViewTextureColor.Color = aColor;
+								ViewTextureColor.Color = Color.FromArgb((int)(255f * (float)Sys.FSettings.SET.Rows[0]["R"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["G"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["B"]));
 							}
 						catch
 							{
@@ -938,8 +937,7 @@ namespace PboView
 								try
 									{
 										Sys.GetTextColor();
-										Color aColor = Color.FromArgb((int)(255f * (float)Sys.FSettings.SET.Rows[0]["R"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["G"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["B"]));
-										ViewTextureColor.Color = aColor;
+										ViewTextureColor.Color = Color.FromArgb((int)(255f * (float)Sys.FSettings.SET.Rows[0]["R"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["G"]), (int)(255f * (float)Sys.FSettings.SET.Rows[0]["B"]));
 									}
 								catch
 									{

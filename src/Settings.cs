@@ -141,10 +141,7 @@ namespace PboView
         {
             SET.Clear();
 
-            DataRow dr = null;
-            dr = SET.NewRow();
-
-            SET.Rows.Add(dr);
+            SET.Rows.Add(SET.NewRow());
         }
     }
 }
