@@ -257,12 +257,12 @@ namespace PboView
 			{
 				List.BeginUpdate();
 				List.Items.Clear();
-				ListViewItem aItem1;
+				ListViewItem parentItem;
 				if (Parent >= 0)
 					{
-						aItem1 = new ListViewItem("..", -1);
-						aItem1.Tag = Parent;
-						List.Items.Add(aItem1);
+						parentItem = new ListViewItem("..", -1);
+						parentItem.Tag = Parent;
+						List.Items.Add(parentItem);
 					}
 				// Parent -1 lists the root. Folders are sorted first, then by name. The ".." row
 				// carries the current parent ID as an int Tag, which DoEnter uses to go up.
@@ -274,8 +274,8 @@ namespace PboView
 							{
 								try
 									{
-										string str = Path.GetExtension((string)row["NAME"]).ToLower();
-										if (str == "")
+										string ext = Path.GetExtension((string)row["NAME"]).ToLower();
+										if (ext == "")
 											{
 												aItem = new ListViewItem((string)row["NAME"], 1);
 											}
@@ -286,14 +286,14 @@ namespace PboView
 												// is cloned before DestroyIcon, so the managed copy
 												// outlives the native handle. Any failure falls back
 												// to image 1.
-												if (!ImageList.Images.ContainsKey(str))
+												if (!ImageList.Images.ContainsKey(ext))
 													{
-														hImgSmall = Win32.SHGetFileInfo(str, 128, ref shinfo, (uint)Marshal.SizeOf(shinfo), 0x0111);
+														hImgSmall = Win32.SHGetFileInfo(ext, 128, ref shinfo, (uint)Marshal.SizeOf(shinfo), 0x0111);
 														Icon ico = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
 														Win32.DestroyIcon(shinfo.hIcon);
-														ImageList.Images.Add(str, ico);
+														ImageList.Images.Add(ext, ico);
 													}
-												aItem = new ListViewItem((string)row["NAME"], str);
+												aItem = new ListViewItem((string)row["NAME"], ext);
 											}
 									}
 								catch

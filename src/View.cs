@@ -75,13 +75,13 @@ namespace PboView
                         {
                             try
                             {
-                                int s;
+                                int outSize;
                                 // The text stays the library's until SafeReleaseMemory, so it is copied
                                 // here and not freed by the marshaller.
-                                FBin = Marshal.PtrToStringAnsi(DecodeBin(FBuf, FBuf.Length, out s));
+                                FBin = Marshal.PtrToStringAnsi(DecodeBin(FBuf, FBuf.Length, out outSize));
                                 // An output size of zero means decoding failed, so the entry falls
                                 // back to raw text.
-                                if (s == 0)
+                                if (outSize == 0)
                                 {
                                     FBin = null;
                                     FMode = Mode.STRING;
