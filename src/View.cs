@@ -227,9 +227,6 @@ namespace PboView
         }
 
 
-
-        #region Windows Form Designer generated code
-
         /// <summary>
         /// Required designer variable.
         /// </summary>
@@ -360,8 +357,6 @@ namespace PboView
             this.ResumeLayout(false);
             this.PerformLayout();
         }
-
-        #endregion
 
         #endregion
 
