@@ -12,7 +12,7 @@ public class FolderTests : InFolder
     private static extern int symlink(string target, string path);
 
     /// <summary>
-    /// Presses a toolbar button whose job fails, accepting its dialogs and the error message, and
+    /// Presses a toolbar button whose action fails, accepting its dialogs and the error message, and
     /// checks that the buttons are enabled again afterwards.
     /// </summary>
     private static void FailsAndRecovers(Main main, string button, string fileName = null)

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using PboView;
 using Xunit;
 
-public class JobTests : InFolder
+public class ProgramTests : InFolder
 {
     [Fact]
     public void StartWithArchiveOpensIt()
