@@ -64,7 +64,7 @@ namespace PboView
                             throw new EndOfStreamException();
                     }
 
-                    FThread = new Thread(TMethod);
+                    FThread = new Thread(RunViewer);
                     FThread.Start();
                 }
                 catch(Exception ex)
@@ -78,7 +78,7 @@ namespace PboView
         /// <summary>
         /// Runs the native viewer on its own thread; errors from the native call are shown.
         /// </summary>
-        private void TMethod()
+        private void RunViewer()
         {
             try
             {
